@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// Logs the main camera's world and local position every 5 seconds.
+/// </summary>
+public class CamPos : ModTool.Interface.ModBehaviour
+{
+    private float last_tmp;
+
+    void Start()
+    {
+        last_tmp = Time.time;
+    }
+
+    void Update()
+    {
+        // Fires after 5 seconds; the timer restarts at the time it fires.
+        if (Time.time > last_tmp + 5f)
+        {
+            last_tmp = Time.time;
+
+            Camera cam = Camera.main;
+            if (cam)
+            {
+                Debug.Log("Cam Pos:" + cam.transform.position);
+                Debug.Log("Cam Pos (local):" + cam.transform.localPosition);
+            }
+        }
+    }
+}
