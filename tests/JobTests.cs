@@ -36,7 +36,7 @@ public class JobTests
         Near(expected * Vector3.up, transform.rotation * Vector3.up);
     }
 
-    static Transform Camera(string tag)
+    static Transform CameraTagged(string tag)
     {
         var camera = new GameObject("camera") { tag = tag };
         camera.AddComponent<Camera>();
@@ -69,7 +69,7 @@ public class JobTests
     {
         var rig = new GameObject("rig");
         rig.transform.position = new Vector3(1f, 2f, 3f);
-        var camera = Camera("MainCamera");
+        var camera = CameraTagged("MainCamera");
         camera.parent = rig.transform;
         camera.localPosition = new Vector3(0f, 1f, 0f);
         new GameObject("logger").AddComponent<CamPos>();
@@ -84,7 +84,7 @@ public class JobTests
     [Fact]
     public void CamPos_WithoutMainCamera_LogsNothing()
     {
-        Camera("Untagged");
+        CameraTagged("Untagged");
         new GameObject("logger").AddComponent<CamPos>();
         Run(11f);
         Assert.Equal("", log.ToString());
@@ -93,7 +93,7 @@ public class JobTests
     [Fact]
     public void CamPosEnforcer_PinsCameraUntilDisableAfter()
     {
-        var camera = Camera("MainCamera");
+        var camera = CameraTagged("MainCamera");
         var pin = new GameObject("pin");
         pin.transform.rotation = Quaternion.AngleAxis(30f, Vector3.up);
         pin.AddComponent<CamPosEnforcer>().disableAfter = 1f;
@@ -114,7 +114,7 @@ public class JobTests
     [Fact]
     public void CamPosEnforcer_WithoutMainCamera_MovesNothing()
     {
-        var camera = Camera("Untagged");
+        var camera = CameraTagged("Untagged");
         var pin = new GameObject("pin");
         pin.transform.position = new Vector3(4f, 5f, 6f);
         pin.AddComponent<CamPosEnforcer>().disableAfter = 1f;
