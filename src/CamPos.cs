@@ -5,19 +5,19 @@ using UnityEngine;
 /// </summary>
 public class CamPos : ModTool.Interface.ModBehaviour
 {
-    private float last_tmp;
+    private float last_log;
 
     void Start()
     {
-        last_tmp = Time.time;
+        last_log = Time.time;
     }
 
     void Update()
     {
         // Fires after 5 seconds; the timer restarts at the time it fires.
-        if (Time.time > last_tmp + 5f)
+        if (Time.time > last_log + 5f)
         {
-            last_tmp = Time.time;
+            last_log = Time.time;
 
             Camera cam = Camera.main;
             if (cam)
