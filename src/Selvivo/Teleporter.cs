@@ -16,9 +16,9 @@ namespace Selvivo
                 return;
 
             // Set new transform
-            root.transform.position = target.position;
+            root.position = target.position;
             // Rotation is copied too, so the object leaves facing the target's direction.
-            root.transform.rotation = target.rotation;
+            root.rotation = target.rotation;
 
             // Set ball speed to 0
             var rb = root.GetComponent<Rigidbody>();
