@@ -17,9 +17,6 @@ namespace Selvivo
 
         void Start()
         {
-            // A zero rotation leaves the starting orientation as it is.
-            float newRotation = 0f;
-
             // Evaluate rotation axis
             rotAxis = Vector3.zero;
             switch (axis)
@@ -39,7 +36,8 @@ namespace Selvivo
                 rotAxis *= -1f;
 
             // Initial ring rotation angle = 0
-            Rotate(newRotation);
+            // A zero rotation leaves the starting orientation as it is.
+            Rotate(0f);
         }
 
         /// <summary>
