@@ -10,7 +10,7 @@ namespace Selvivo
     /// </summary>
     public class HiddenPlatform : ModTool.Interface.ModBehaviour
     {
-        private MeshRenderer r;
+        private MeshRenderer meshRenderer;
         private float curDist;
 
         [Tooltip("Max alpha value of visible platform")]
@@ -45,8 +45,8 @@ namespace Selvivo
 
         void Start()
         {
-            r = GetComponent<MeshRenderer>();
-            if (!r)
+            meshRenderer = GetComponent<MeshRenderer>();
+            if (!meshRenderer)
             {
                 Debug.LogError("Could not find MeshRenderer component!", this);
                 enabled = false;
@@ -136,9 +136,9 @@ namespace Selvivo
 #pragma warning disable CS0114
         private void SetAlpha(float a)
         {
-            Color c = r.material.color;
+            Color c = meshRenderer.material.color;
             c.a = a;
-            r.material.color = c;
+            meshRenderer.material.color = c;
         }
 
         private void OnTriggerEnter(Collider col)

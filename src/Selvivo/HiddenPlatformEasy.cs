@@ -8,7 +8,7 @@ namespace Selvivo
     /// </summary>
     public class HiddenPlatformEasy : ModTool.Interface.ModBehaviour
     {
-        private MeshRenderer r;
+        private MeshRenderer meshRenderer;
 
         [Tooltip("Max alpha value of visible platform")]
         [Range(0f, 1f)]
@@ -30,8 +30,8 @@ namespace Selvivo
 
         void Start()
         {
-            r = GetComponent<MeshRenderer>();
-            if (!r)
+            meshRenderer = GetComponent<MeshRenderer>();
+            if (!meshRenderer)
             {
                 Debug.LogError("Could not find MeshRenderer component!", this);
                 enabled = false;
@@ -39,7 +39,7 @@ namespace Selvivo
             }
 
             // Starts from the material's current alpha so there is no jump on the first frame.
-            curAlpha = r.material.color.a;
+            curAlpha = meshRenderer.material.color.a;
         }
 
         void Update()
@@ -78,9 +78,9 @@ namespace Selvivo
 #pragma warning disable CS0114
         private void SetAlpha(float a)
         {
-            Color c = r.material.color;
+            Color c = meshRenderer.material.color;
             c.a = a;
-            r.material.color = c;
+            meshRenderer.material.color = c;
         }
 
         private void OnTriggerEnter(Collider col)
